@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CrownUI : MonoBehaviour
+{
+    public void SetActiveFalse()
+    {
+        gameObject.SetActive(false);
+    }
+}

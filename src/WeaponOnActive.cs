@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class WeaponOnActive : MonoBehaviour
+{
+    public abstract void SettingWeaponOnActivate();
+}

@@ -68,7 +68,7 @@ public class WinningStatus : MonoBehaviour
 
     private static void SortResults()
     {
-        playersSorted.Sort();//asecnding
+        playersSorted.Sort((a, b) => ((int)(a.CustomProperties["Score"] ?? 0)).CompareTo((int)(b.CustomProperties["Score"] ?? 0)));//ascending by "Score", missing counts as 0
         playersSorted.Reverse(); //from chatting website 
         print("after sorting");
         foreach (Player p in playersSorted)

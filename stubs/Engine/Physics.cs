@@ -138,7 +138,7 @@ namespace UnityEngine
             velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
         }
 
-        /// <summary>The physics step: the pending move, then gravity and the velocity, stopping on the highest collider below.</summary>
+        /// <summary>The physics step: the pending move, then gravity and the velocity, stopping on the highest collider below the body's middle.</summary>
         internal void Step()
         {
             if (target.HasValue) { transform.position = target.Value; target = null; }
@@ -158,7 +158,7 @@ namespace UnityEngine
                 if (!c.Live || own.Contains(c) || c.attachedRigidbody == this) continue;
                 Bounds o = c.bounds;
                 if (b.center.x < o.min.x || b.center.x > o.max.x || b.center.z < o.min.z || b.center.z > o.max.z) continue;
-                if (o.max.y <= oldBottom + 0.01f && (floor == null || o.max.y > floor)) floor = o.max.y;
+                if (o.max.y <= Math.Max(oldBottom + 0.01f, b.center.y) && (floor == null || o.max.y > floor)) floor = o.max.y;
             }
             if (floor.HasValue && bottom <= floor.Value)
             {

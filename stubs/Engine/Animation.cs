@@ -90,7 +90,7 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        AnimatorState current;
+        AnimatorState current, pending;
         float stateTime;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -106,12 +106,12 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = current?.name };
 
-        /// <summary>On enable the controller starts again from its default state.</summary>
+        /// <summary>On enable the controller starts again, parameters at their defaults, from its default state, entered at its first update, as in Unity.</summary>
         internal override void OnEnabled()
         {
+            values.Clear();
             current = null;
-            AnimatorState first = runtimeAnimatorController?.states.FirstOrDefault();
-            if (first != null) Enter(first);
+            pending = runtimeAnimatorController?.states.FirstOrDefault();
         }
 
         void Enter(AnimatorState state)
@@ -143,6 +143,13 @@ namespace UnityEngine
         /// <summary>Advances the state's time and takes the first transition whose conditions (and exit time) hold.</summary>
         internal override void EngineUpdate()
         {
+            if (pending != null)
+            {
+                AnimatorState first = pending;
+                pending = null;
+                Enter(first);
+                return;
+            }
             if (current == null) return;
             stateTime += Time.deltaTime;
             AnimatorStateTransition next = runtimeAnimatorController.anyState.Concat(current.transitions).FirstOrDefault(t =>

@@ -255,6 +255,7 @@ public class Scores : MonoBehaviourPunCallbacks
         {
             Destroy(playerScoreTab);
         }
+        allScoresDictionary.Remove(player);
     }
 
     void AddAllScores()

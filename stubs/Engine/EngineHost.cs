@@ -72,14 +72,10 @@ namespace UnityEngine
         {
             try { BeforeFrame?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
-            Each<MonoBehaviour>(m =>
-            {
-                if (m.started) return;
-                m.started = true;
-                Messages.Send(m, "Start");
-            });
+            StartPending();
             Each<MonoBehaviour>(m => { if (m.started) Messages.Send(m, "FixedUpdate"); });
             Each<Rigidbody>(r => r.Step());
+            StartPending();
             Each<MonoBehaviour>(m => { if (m.started) Messages.Send(m, "Update"); });
             foreach (MonoBehaviour m in objects.Where(g => g.Running).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
                 foreach (Coroutine co in m.coroutines.ToList())
@@ -90,6 +86,18 @@ namespace UnityEngine
             Input.EndFrame();
             EndFrame();
             now += Time.deltaTime;
+        }
+
+        /// <summary>Start for every behaviour that has not started, also those that the Starts make, before their first update.</summary>
+        static void StartPending()
+        {
+            while (Live<MonoBehaviour>().Any(m => !m.started && m.enabled))
+                Each<MonoBehaviour>(m =>
+                {
+                    if (m.started) return;
+                    m.started = true;
+                    Messages.Send(m, "Start");
+                });
         }
 
         static void EndFrame()

@@ -17,7 +17,6 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         internal readonly List<AnimatorState> states = new List<AnimatorState>();
-        internal readonly List<AnimatorStateTransition> anyState = new List<AnimatorStateTransition>();
         internal readonly List<AnimatorControllerParameter> parameterList = new List<AnimatorControllerParameter>();
 
         public RuntimeAnimatorController(string name) { this.name = name; }
@@ -31,13 +30,6 @@ namespace UnityEngine
             var s = new AnimatorState { name = name, length = length };
             states.Add(s);
             return s;
-        }
-
-        public AnimatorStateTransition AddAnyStateTransition(AnimatorState destination)
-        {
-            var t = new AnimatorStateTransition { destinationState = destination };
-            anyState.Add(t);
-            return t;
         }
     }
 
@@ -152,7 +144,7 @@ namespace UnityEngine
             }
             if (current == null) return;
             stateTime += Time.deltaTime;
-            AnimatorStateTransition next = runtimeAnimatorController.anyState.Concat(current.transitions).FirstOrDefault(t =>
+            AnimatorStateTransition next = current.transitions.FirstOrDefault(t =>
                 t.destinationState != current && (!t.hasExitTime || stateTime >= current.length) && t.conditions.All(Holds)
                 && (t.hasExitTime || t.conditions.Count > 0));
             if (next == null) return;

@@ -45,8 +45,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader { get; }
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+        public Material(Shader shader) { name = shader?.name ?? ""; }
     }
 
     public sealed class LineRenderer : Component
@@ -57,7 +56,6 @@ namespace UnityEngine
         public Color endColor { get; set; } = Color.white;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public int positionCount => positions.Length;
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public Vector3 GetPosition(int index) => positions[index];
     }

@@ -126,7 +126,6 @@ namespace UnityEngine
         Vector3? target;
         Vector3 velocity;
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
@@ -142,7 +141,6 @@ namespace UnityEngine
         internal void Step()
         {
             if (target.HasValue) { transform.position = target.Value; target = null; }
-            if (isKinematic) return;
             if (useGravity) velocity += Physics.gravity * Time.fixedDeltaTime;
             if (velocity == Vector3.zero) return;
             Collider[] own = gameObject.GetComponentsInChildren<Collider>().Where(c => c.Live).ToArray();

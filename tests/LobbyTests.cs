@@ -54,6 +54,18 @@ namespace Tests
             Wait(p, "panel Canvas/InsideRoomPanel on");
         }
 
+        /// <summary>alice creates the room and bob joins it from his list; both are in it.</summary>
+        Peer BobJoinsAlicesRoom(string room)
+        {
+            Login("alice");
+            Do(Create(room));
+            UntilShown("panel Canvas/InsideRoomPanel on");
+            Peer bob = SecondPlayer("bob");
+            JoinFromList(bob);
+            UntilShown("PlayerNameText \"bob\"");
+            return bob;
+        }
+
         static bool Marked(string tree, string nick, bool mine) =>
             Regex.IsMatch(tree, $"text=\"{nick}\" .*\n *PlayerIndicator \\[{(mine ? "active" : "inactive")}\\]");
 
@@ -177,12 +189,7 @@ namespace Tests
         [Fact]
         public void LeavePoolsRowsAndHandsTheStartButtonOn()
         {
-            Login("alice");
-            Do(Create("hall"));
-            UntilShown("panel Canvas/InsideRoomPanel on");
-            Peer bob = SecondPlayer("bob");
-            JoinFromList(bob);
-            UntilShown("PlayerNameText \"bob\"");
+            Peer bob = BobJoinsAlicesRoom("hall");
 
             Do("click LeaveButton");
             UntilShown("panel Canvas/OptionsPanel on");
@@ -201,12 +208,7 @@ namespace Tests
         [Fact]
         public void MastersStartLoadsTheGameSceneOnBothClients()
         {
-            Login("alice");
-            Do(Create("match"));
-            UntilShown("panel Canvas/InsideRoomPanel on");
-            Peer bob = SecondPlayer("bob");
-            JoinFromList(bob);
-            UntilShown("PlayerNameText \"bob\"");
+            Peer bob = BobJoinsAlicesRoom("match");
             Do("click StartButton");
             UntilShown("scene GameScene");
             Wait(bob, "scene GameScene");

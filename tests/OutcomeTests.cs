@@ -25,7 +25,7 @@ namespace Tests
             bob.Run("click ShowRoomListButton", "wait 0.5", "click JoinRoomButton", "wait 0.5");
             Until(() => PhotonNetwork.PlayerList.Length == 2, what: "bob joins");
             if (!lateJoin) Do("click StartButton");
-            bob.Run("wait 2.5"); // the guns reload as they are taken out
+            bob.Run("wait 2.5"); // bob falls to the ground and his rifle is picked up
             Until(() => Player(false) != null && Player(false).transform.position.y < 1.1f
                 && Regex.IsMatch(Look("Player(Clone)/FpsPlayer/MainCamera/GunHolder/FpsCharacter/Rifle/RifleModel"), "state=Idle .*IsReloading=False"), what: "ready");
             return bob;

@@ -469,9 +469,7 @@ namespace Photon.Pun
                         PhotonTransformView tv = view.transformView;
                         tv.networkPosition = (Vector3)Wire.Decode(m["pos"]);
                         tv.networkRotation = (Quaternion)Wire.Decode(m["rot"]);
-                        tv.hasNetwork = true;
-                        tv.transform.position = tv.networkPosition;
-                        tv.transform.rotation = tv.networkRotation;
+                        tv.hasNetwork = true; // SyncViews puts the copy there
                     }
                     if (m["params"] != null && view.animatorView != null && view.animatorView.Animator != null)
                     {

@@ -81,14 +81,18 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (value == active) return;
+            if (value != active) ChangeRunning(() => active = value);
+        }
+
+        /// <summary>Makes a change that may start or stop this subtree running, waking or sleeping each object that does.</summary>
+        internal void ChangeRunning(Action change)
+        {
             var before = Subtree().Select(g => (g, g.Running)).ToList();
-            active = value;
+            change();
             foreach (var (g, was) in before)
             {
-                bool now = g.Running;
-                if (!was && now) g.Wake();
-                else if (was && !now) g.Sleep();
+                if (!was && g.Running) g.Wake();
+                else if (was && !g.Running) g.Sleep();
             }
         }
 

@@ -54,20 +54,17 @@ namespace UnityEngine
             if (newParent == parentTransform) return;
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
-            var before = gameObject.Subtree().Select(g => (g, g.Running)).ToList();
-            parentTransform?.children.Remove(this);
-            parentTransform = newParent;
-            newParent?.children.Add(this);
-            if (worldPositionStays)
+            gameObject.ChangeRunning(() =>
             {
-                position = worldPosition;
-                rotation = worldRotation;
-            }
-            foreach (var (g, was) in before)
-            {
-                if (!was && g.Running) g.Wake();
-                else if (was && !g.Running) g.Sleep();
-            }
+                parentTransform?.children.Remove(this);
+                parentTransform = newParent;
+                newParent?.children.Add(this);
+                if (worldPositionStays)
+                {
+                    position = worldPosition;
+                    rotation = worldRotation;
+                }
+            });
         }
 
         public void SetSiblingIndex(int index)

@@ -35,7 +35,6 @@ namespace Example
     public static class Host
     {
         public const float FrameSeconds = 0.02f;
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         /// <summary>Registers the scene builders, builds the prefabs, gives PUN its prefabs by name, sets the screen.</summary>
         public static void Setup()
@@ -50,8 +49,6 @@ namespace Example
             var pool = (DefaultPool)PhotonNetwork.PrefabPool;
             pool.ResourceCache[Scenes.PlayerPrefab.name] = Scenes.PlayerPrefab;
             pool.ResourceCache[Scenes.WinnerPrefab.name] = Scenes.WinnerPrefab;
-            Screen.SetResolution(1280, 720, false);
-            axes.Clear();
             Input.ClearAxes();
         }
 
@@ -147,10 +144,7 @@ namespace Example
                 }
                 case "axis":
                 {
-                    float value = Number(words[2]);
-                    if (value == 0) axes.Remove(words[1]);
-                    else axes[words[1]] = value;
-                    ApplyAxes();
+                    Input.SetAxis(words[1], Number(words[2]));
                     return 1;
                 }
                 case "mouse":
@@ -158,7 +152,8 @@ namespace Example
                     Input.SetAxis("Mouse X", Number(words[1]));
                     Input.SetAxis("Mouse Y", Number(words[2]));
                     Frames(1);
-                    ApplyAxes();
+                    Input.SetAxis("Mouse X", 0);
+                    Input.SetAxis("Mouse Y", 0);
                     return 0;
                 }
                 case "wait":
@@ -175,13 +170,6 @@ namespace Example
                     output.WriteLine($"error: unknown command '{words[0]}' (type, click, choose, key, hold, axis, mouse, wait, look, quit)");
                     return 1;
             }
-        }
-
-        /// <summary>Sets the axes given with `axis` again (clearing the others), so an axis set to 0 is given back to the keys.</summary>
-        static void ApplyAxes()
-        {
-            Input.ClearAxes();
-            foreach (var a in axes) Input.SetAxis(a.Key, a.Value);
         }
 
         static float Number(string s) => float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
@@ -247,17 +235,11 @@ namespace Example
             return go;
         }
 
-        /// <summary>Types into an InputField (its textComponent, the child "Text", shows it), or into a plain Text.</summary>
+        /// <summary>Types into an InputField (its textComponent, the child "Text", shows it).</summary>
         static void Type(GameObject go, string text, TextWriter output)
         {
             InputField field = go.GetComponent<InputField>();
-            if (field != null)
-            {
-                field.text = text;
-                return;
-            }
-            Text plain = go.GetComponent<Text>();
-            if (plain != null) plain.text = text;
+            if (field != null) field.text = text;
             else output.WriteLine($"error: {go.name} has no InputField");
         }
 

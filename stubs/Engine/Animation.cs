@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4 }
+    public enum AnimatorConditionMode { If = 1, IfNot = 2, Equals = 6 }
 
     public class AnimatorControllerParameter
     {
@@ -125,10 +125,7 @@ namespace UnityEngine
             {
                 case AnimatorConditionMode.If: return v is bool b && b;
                 case AnimatorConditionMode.IfNot: return !(v is bool nb && nb);
-                case AnimatorConditionMode.Greater: return number > c.threshold;
-                case AnimatorConditionMode.Less: return number < c.threshold;
-                case AnimatorConditionMode.Equals: return number == c.threshold;
-                default: return number != c.threshold;
+                default: return number == c.threshold;
             }
         }
 

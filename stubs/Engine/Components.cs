@@ -60,15 +60,11 @@ namespace UnityEngine
         public Vector3 GetPosition(int index) => positions[index];
     }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class Canvas : Behaviour
@@ -81,7 +77,7 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         /// <summary>Kept in EngineHost.GuiDrawn for this frame, so the host can show it.</summary>
         public static void DrawTexture(Rect position, Texture image) =>
-            EngineHost.GuiDrawn.Add(new GuiDraw { rect = position, texture = image, color = color });
+            EngineHost.GuiDrawn.Add(new GuiDraw { rect = position });
     }
 
     public static class RectTransformUtility

@@ -9,8 +9,6 @@ namespace UnityEngine
     public struct GuiDraw
     {
         public Rect rect;
-        public Texture texture;
-        public Color color;
     }
 
     /// <summary>The stand-in's own handle on the engine for the host program (not part of Unity).</summary>
@@ -63,7 +61,7 @@ namespace UnityEngine
             {
                 if (!c.owner.Running || (c is Behaviour b && !b.enabled) || c.destroyed) continue;
                 try { call(c); }
-                catch (Exception e) { Debug.LogException(e is System.Reflection.TargetInvocationException t ? t.InnerException : e); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
 
@@ -77,7 +75,7 @@ namespace UnityEngine
             Each<Rigidbody>(r => r.Step());
             StartPending();
             Each<MonoBehaviour>(m => { if (m.started) Messages.Send(m, "Update"); });
-            foreach (MonoBehaviour m in objects.Where(g => g.Running).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour m in Live<MonoBehaviour>())
                 foreach (Coroutine co in m.coroutines.ToList())
                     if (m.coroutines.Contains(co) && m.owner.Running && co.Ready) co.Step();
             Each<Component>(c => c.EngineUpdate());
@@ -183,7 +181,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>Loads the scene at the end of the frame: the old scene's objects go, but those kept by DontDestroyOnLoad.</summary>
         public static void LoadScene(string sceneName) => EngineHost.RequestScene(sceneName);
         public static Scene GetActiveScene() => new Scene { name = EngineHost.activeScene };
-        public static int sceneCount => 1;
         public static Scene GetSceneAt(int index)
         {
             if (index != 0) throw new ArgumentException("Invalid scene index " + index);

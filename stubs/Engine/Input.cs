@@ -8,12 +8,8 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space, Delete,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow,
-        RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0, Mouse1, Mouse2,
+        None, Tab, Escape, Space, Alpha1, Alpha2, Alpha3, Alpha4, A, D, R, S, W,
+        UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, LeftControl, LeftAlt, Mouse0, Mouse1,
     }
 
     public static class Input
@@ -51,8 +47,12 @@ namespace UnityEngine
             if (!down) held.Remove(key);
         }
 
-        /// <summary>The host sets an axis; it overrides the keys until ClearAxes.</summary>
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+        /// <summary>The host sets an axis; it overrides the keys until set to 0 or ClearAxes.</summary>
+        public static void SetAxis(string axisName, float value)
+        {
+            if (value == 0) axes.Remove(axisName);
+            else axes[axisName] = value;
+        }
         public static void ClearAxes() => axes.Clear();
 
         internal static void EndFrame() => pressed.Clear();
@@ -66,7 +66,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -76,13 +76,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width => 1280;
+        public static int height => 720;
     }
 
     /// <summary>Saved preferences, kept as JSON in the file PLAYERPREFS_FILE names (default PlayerPrefs.json here).</summary>

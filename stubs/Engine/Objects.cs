@@ -57,7 +57,6 @@ namespace UnityEngine
         bool active = true;
         Transform ownTransform;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
         public GameObject(string name, params Type[] components)
         {
@@ -125,8 +124,6 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) =>
-            Subtree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Subtree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
 
@@ -160,12 +157,7 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>()
         {
@@ -270,7 +262,6 @@ namespace UnityEngine
         {
             WaitForSeconds _ => EngineHost.now >= resumeAt - 1e-6,
             WaitUntil w => w.predicate(),
-            Coroutine c => !c.owner.coroutines.Contains(c),
             _ => true,
         };
 
@@ -330,7 +321,7 @@ namespace UnityEngine
             GameObject copy = CopyObject(source, map);
             copy.name = source.name + "(Clone)";
             foreach (var pair in map.ToList())
-                if (pair.Key is Component from) CopyFields(from, (Component)pair.Value, map);
+                if (pair.Key is Component from) CopyFields(from, pair.Value, map);
             Transform t = copy.transform;
             if (parent != null) t.SetParent(parent, false);
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
@@ -375,13 +366,11 @@ namespace UnityEngine
         static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform) };
 
         /// <summary>Copies every field as Unity serializes it; collections and engine-made classes are copied too, so copies share nothing.</summary>
-        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
+        static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && !engineBases.Contains(t); t = t.BaseType)
+            for (Type t = from.GetType(); t != typeof(object) && !engineBases.Contains(t); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
                     if (Copy(f.GetValue(from), map, out object value)) f.SetValue(to, value);
-                }
         }
 
         static bool Copy(object value, Dictionary<Object, Object> map, out object result)
@@ -408,9 +397,7 @@ namespace UnityEngine
             if (type.IsValueType) return true;
             if (type.Assembly != typeof(Object).Assembly) return false;   // a script's own runtime object: keep the new instance's
             object clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Copy(f.GetValue(value), map, out object v)) f.SetValue(clone, v);
+            CopyFields(value, clone, map);
             result = clone;
             return true;
         }
@@ -422,15 +409,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public TooltipAttribute(string tooltip) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

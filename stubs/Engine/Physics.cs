@@ -1,10 +1,11 @@
 // Stand-in for Unity's physics and cameras: colliders (boxes; capsules as boxes), Rigidbody with gravity and landing, Physics.Raycast, Camera projection.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, Impulse }
 
     public abstract class Collider : Component
     {
@@ -99,6 +100,9 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
+        internal static IEnumerable<Collider> LiveColliders() =>
+            EngineHost.SceneObjects.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live);
+
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) =>
             Raycast(new Ray(origin, direction), out _, maxDistance, DefaultRaycastLayers);
 
@@ -108,9 +112,9 @@ namespace UnityEngine
             hitInfo = default;
             float best = maxDistance;
             bool found = false;
-            foreach (Collider c in EngineHost.SceneObjects.SelectMany(g => g.components.OfType<Collider>()))
+            foreach (Collider c in LiveColliders())
             {
-                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 float? t = c.Intersect(ray, out Vector3 normal);
                 if (t == null || t.Value > best) continue;
                 best = t.Value;
@@ -134,7 +138,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime;
+            velocity += mode == ForceMode.Impulse ? force : force * Time.fixedDeltaTime;
         }
 
         /// <summary>The physics step: the pending move, then gravity and the velocity, stopping on the highest collider below the body's middle.</summary>
@@ -151,9 +155,9 @@ namespace UnityEngine
             Bounds b = body.bounds;
             float bottom = b.min.y, oldBottom = bottom - (transform.position.y - from.y);
             float? floor = null;
-            foreach (Collider c in EngineHost.SceneObjects.SelectMany(g => g.components.OfType<Collider>()))
+            foreach (Collider c in Physics.LiveColliders())
             {
-                if (!c.Live || own.Contains(c) || c.attachedRigidbody == this) continue;
+                if (own.Contains(c) || c.attachedRigidbody == this) continue;
                 Bounds o = c.bounds;
                 if (b.center.x < o.min.x || b.center.x > o.max.x || b.center.z < o.min.z || b.center.z > o.max.z) continue;
                 if (o.max.y <= Math.Max(oldBottom + 0.01f, b.center.y) && (floor == null || o.max.y > floor)) floor = o.max.y;

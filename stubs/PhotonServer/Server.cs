@@ -21,7 +21,7 @@ namespace PhotonServer
 
         class Room
         {
-            public string Name; public int Max; public bool Open = true, Visible = true; public string Level;
+            public string Name; public int Max; public string Level;
             public int NextActor = 1;
             public List<Client> Players = new List<Client>();
             // buffered instantiations and AllBuffered RPCs: sender, owner of the view, the event line
@@ -117,7 +117,7 @@ namespace PhotonServer
                 case "joinLobby":
                     lobby.Add(c);
                     Send(c, new JsonObject { ["ev"] = "joinedLobby" });
-                    Send(c, new JsonObject { ["ev"] = "roomList", ["rooms"] = new JsonArray(rooms.Values.Where(r => r.Visible).Select(r => RoomInfo(r, false)).ToArray()) });
+                    Send(c, new JsonObject { ["ev"] = "roomList", ["rooms"] = new JsonArray(rooms.Values.Select(r => RoomInfo(r, false)).ToArray()) });
                     break;
                 case "leaveLobby":
                     lobby.Remove(c);
@@ -128,7 +128,7 @@ namespace PhotonServer
                     string name = (string)m["room"];
                     if (c.Room != null) { Fail(c, "createFailed", 32767, "Already in a room."); break; }
                     if (rooms.ContainsKey(name)) { Fail(c, "createFailed", 32766, "A game with the specified id already exist."); break; }
-                    var r = new Room { Name = name, Max = (int)m["max"], Open = (bool)m["open"], Visible = (bool)m["visible"] };
+                    var r = new Room { Name = name, Max = (int)m["max"] };
                     rooms[name] = r;
                     Join(c, r, m, true);
                     break;
@@ -138,14 +138,13 @@ namespace PhotonServer
                     rooms.TryGetValue((string)m["room"], out var r);
                     if (c.Room != null) Fail(c, "joinFailed", 32767, "Already in a room.");
                     else if (r == null) Fail(c, "joinFailed", 32758, "Game does not exist");
-                    else if (!r.Open) Fail(c, "joinFailed", 32764, "Game closed");
                     else if (r.Max > 0 && r.Players.Count >= r.Max) Fail(c, "joinFailed", 32765, "Game full");
                     else Join(c, r, m, false);
                     break;
                 }
                 case "joinRandom":
                 {
-                    var r = rooms.Values.FirstOrDefault(x => x.Open && x.Visible && (x.Max == 0 || x.Players.Count < x.Max));
+                    var r = rooms.Values.FirstOrDefault(x => x.Max == 0 || x.Players.Count < x.Max);
                     if (c.Room != null) Fail(c, "joinRandomFailed", 32767, "Already in a room.");
                     else if (r == null) Fail(c, "joinRandomFailed", 32760, "No match found");
                     else Join(c, r, m, false);
@@ -167,7 +166,7 @@ namespace PhotonServer
                 {
                     if (c.Room == null) break;
                     string target = (string)m["target"];
-                    bool buffered = target == "AllBuffered" || target == "OthersBuffered";
+                    bool buffered = target == "AllBuffered";
                     m.Remove("target");
                     Relay(c, m, "rpc", buffered ? (int)m["view"] / 1000 : (int?)null);
                     break;
@@ -218,7 +217,7 @@ namespace PhotonServer
 
         static JsonObject RoomInfo(Room r, bool removed) => new JsonObject
         {
-            ["name"] = r.Name, ["open"] = r.Open, ["visible"] = r.Visible, ["count"] = r.Players.Count, ["max"] = r.Max, ["removed"] = removed
+            ["name"] = r.Name, ["count"] = r.Players.Count, ["max"] = r.Max, ["removed"] = removed
         };
 
         void Join(Client c, Room r, JsonObject m, bool created)
@@ -259,7 +258,6 @@ namespace PhotonServer
 
         void RoomChanged(Room r, bool removed)
         {
-            if (!r.Visible) return;
             var line = new JsonObject { ["ev"] = "roomList", ["rooms"] = new JsonArray(RoomInfo(r, removed)) }.ToJsonString();
             foreach (var c in lobby) SendLine(c, line);
         }

@@ -141,7 +141,7 @@ namespace Photon.Pun
         {
             roomOptions = roomOptions ?? new RoomOptions();
             return Op(IsConnected && !InRoom, "CreateRoom", JoinOp("create", roomName ?? Guid.NewGuid().ToString(),
-                m => { m["max"] = (int)roomOptions.MaxPlayers; m["open"] = roomOptions.IsOpen; m["visible"] = roomOptions.IsVisible; }));
+                m => m["max"] = (int)roomOptions.MaxPlayers));
         }
 
         public static bool JoinRoom(string roomName) => Op(IsConnected && !InRoom, "JoinRoom", JoinOp("join", roomName, null));
@@ -171,7 +171,8 @@ namespace Photon.Pun
         public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation)
         {
             if (!InRoom) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room."); return null; }
-            if (!PrefabPool.ResourceCache.TryGetValue(prefabName, out GameObject prefab) || prefab == null)
+            GameObject prefab = Prefab(prefabName);
+            if (prefab == null)
             {
                 Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". It is not in PhotonNetwork.PrefabPool.ResourceCache.");
                 return null;
@@ -208,12 +209,14 @@ namespace Photon.Pun
             {
                 ["op"] = "rpc", ["view"] = view.ViewID, ["method"] = methodName, ["target"] = target.ToString(), ["args"] = Wire.EncodeAll(parameters)
             });
-            if (target == RpcTarget.All || target == RpcTarget.AllBuffered) ExecuteRpc(view, methodName, parameters);
+            ExecuteRpc(view, methodName, parameters);
         }
 
         // ---- internals ----
 
         static void Send(JsonObject message) => connection?.Send(message);
+
+        static GameObject Prefab(string name) => PrefabPool.ResourceCache.TryGetValue(name, out GameObject prefab) ? prefab : null;
 
         static bool Op(bool allowed, string name, JsonObject message)
         {
@@ -334,10 +337,9 @@ namespace Photon.Pun
         static Player ReadPlayer(JsonNode p) =>
             new Player((int)p["actor"], (string)p["nick"], false) { UserId = (string)p["userId"] };
 
-        static RoomInfo ReadRoomInfo(JsonNode r) => new RoomInfo
+        static T ReadRoomInfo<T>(JsonNode r) where T : RoomInfo, new() => new T
         {
-            Name = (string)r["name"], IsOpen = (bool)r["open"], IsVisible = (bool)r["visible"],
-            PlayerCount = (int)r["count"], MaxPlayers = (byte)(int)r["max"], RemovedFromList = (bool)r["removed"]
+            Name = (string)r["name"], PlayerCount = (int)r["count"], MaxPlayers = (byte)(int)r["max"], RemovedFromList = (bool)r["removed"]
         };
 
         // ---- the frame loop side ----
@@ -382,7 +384,7 @@ namespace Photon.Pun
                     return;
                 case "roomList":
                     if (!InLobby) return;
-                    var list = m["rooms"].AsArray().Select(ReadRoomInfo).ToList();
+                    var list = m["rooms"].AsArray().Select(ReadRoomInfo<RoomInfo>).ToList();
                     Callback(t => t.OnRoomListUpdate(list));
                     return;
                 case "createFailed":
@@ -448,7 +450,8 @@ namespace Photon.Pun
                 {
                     string name = (string)m["prefab"];
                     Player owner = FindPlayer((int)m["actor"]);
-                    if (!PrefabPool.ResourceCache.TryGetValue(name, out GameObject prefab) || prefab == null || owner == null)
+                    GameObject prefab = Prefab(name);
+                    if (prefab == null || owner == null)
                     {
                         Debug.LogError("Cannot instantiate '" + name + "' for actor " + (int)m["actor"] + ": no such prefab or player.");
                         return;
@@ -492,12 +495,8 @@ namespace Photon.Pun
 
         static void Joined(JsonObject m)
         {
-            JsonNode r = m["room"];
-            room = new Room
-            {
-                Name = (string)r["name"], IsOpen = (bool)r["open"], IsVisible = (bool)r["visible"],
-                MaxPlayers = (byte)(int)r["max"], Level = (string)m["level"]
-            };
+            room = ReadRoomInfo<Room>(m["room"]);
+            room.Level = (string)m["level"];
             leaving = false;
             InLobby = false;
             LocalPlayer.ActorNumber = (int)m["actor"];
@@ -534,11 +533,7 @@ namespace Photon.Pun
                     continue;
                 }
                 if (tv != null)
-                {
-                    var m = new JsonObject { ["op"] = "sync", ["view"] = view.ViewID, ["pos"] = Wire.Encode(tv.transform.position), ["rot"] = Wire.Encode(tv.transform.rotation) };
-                    string state = m.ToJsonString();
-                    if (state != tv.lastSent) { tv.lastSent = state; Send(m); }
-                }
+                    SendIfChanged(new JsonObject { ["op"] = "sync", ["view"] = view.ViewID, ["pos"] = Wire.Encode(tv.transform.position), ["rot"] = Wire.Encode(tv.transform.rotation) }, ref tv.lastSent);
                 if (av != null && av.Animator != null)
                 {
                     Animator animator = av.Animator;
@@ -550,11 +545,15 @@ namespace Photon.Pun
                             : p.type == AnimatorControllerParameterType.Int ? (object)animator.GetInteger(p.name) : null;
                         if (value != null) values.Add(new JsonArray(p.name, Wire.Encode(value)));
                     }
-                    var m = new JsonObject { ["op"] = "sync", ["view"] = view.ViewID, ["params"] = values };
-                    string state = m.ToJsonString();
-                    if (state != av.lastSent) { av.lastSent = state; Send(m); }
+                    SendIfChanged(new JsonObject { ["op"] = "sync", ["view"] = view.ViewID, ["params"] = values }, ref av.lastSent);
                 }
             }
+        }
+
+        static void SendIfChanged(JsonObject message, ref string lastSent)
+        {
+            string state = message.ToJsonString();
+            if (state != lastSent) { lastSent = state; Send(message); }
         }
     }
 }

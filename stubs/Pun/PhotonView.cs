@@ -9,7 +9,7 @@ namespace Photon.Pun
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPC : Attribute { }
 
-    public enum RpcTarget { All, Others, AllBuffered, OthersBuffered }
+    public enum RpcTarget { All, AllBuffered }
 
     /// <summary>Identifies a network object: its view ID and owner; RPCs go through it.</summary>
     public class PhotonView : MonoBehaviour
@@ -21,7 +21,7 @@ namespace Photon.Pun
 
         public bool IsMine => Owner != null ? ReferenceEquals(Owner, PhotonNetwork.LocalPlayer) : PhotonNetwork.IsMasterClient;
 
-        /// <summary>All and AllBuffered run here at once; every target but this client's gets it through the server.</summary>
+        /// <summary>Runs here at once; the room's other clients get it through the server.</summary>
         public void RPC(string methodName, RpcTarget target, params object[] parameters) =>
             PhotonNetwork.Rpc(this, methodName, target, parameters ?? new object[0]);
     }

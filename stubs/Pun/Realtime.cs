@@ -7,9 +7,6 @@ namespace ExitGames.Client.Photon
     /// <summary>Photon's Hashtable: a dictionary whose indexer gives null for a missing key.</summary>
     public class Hashtable : Dictionary<object, object>
     {
-        public Hashtable() { }
-        public Hashtable(int capacity) : base(capacity) { }
-
         public new object this[object key]
         {
             get => TryGetValue(key, out object value) ? value : null;
@@ -24,7 +21,7 @@ namespace Photon.Realtime
 
     public enum DisconnectCause
     {
-        None, ExceptionInitConnect, Exception, ServerTimeout, ClientTimeout, DisconnectByServerLogic, DisconnectByClientLogic
+        ExceptionInitConnect, DisconnectByServerLogic, DisconnectByClientLogic
     }
 
     public class Player
@@ -62,8 +59,9 @@ namespace Photon.Realtime
     public class RoomInfo
     {
         public string Name { get; internal set; }
-        public bool IsOpen { get; internal set; } = true;
-        public bool IsVisible { get; internal set; } = true;
+        /// <summary>No script closes or hides a room, so every room is open and visible.</summary>
+        public bool IsOpen => true;
+        public bool IsVisible => true;
         public bool RemovedFromList { get; internal set; }
         public int PlayerCount { get; internal set; }
         public byte MaxPlayers { get; internal set; }
@@ -84,7 +82,5 @@ namespace Photon.Realtime
     public class RoomOptions
     {
         public byte MaxPlayers;
-        public bool IsOpen { get; set; } = true;
-        public bool IsVisible { get; set; } = true;
     }
 }

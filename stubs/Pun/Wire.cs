@@ -17,7 +17,6 @@ namespace Photon.Pun
             float f => new JsonObject { ["f"] = f },
             bool b => new JsonObject { ["b"] = b },
             string s => new JsonObject { ["s"] = s },
-            byte y => new JsonObject { ["y"] = y },
             Vector3 v => new JsonObject { ["v3"] = new JsonArray(v.x, v.y, v.z) },
             Quaternion q => new JsonObject { ["q"] = new JsonArray(q.x, q.y, q.z, q.w) },
             Player p => new JsonObject { ["p"] = p.ActorNumber },
@@ -34,7 +33,6 @@ namespace Photon.Pun
                 case "f": return (float)v;
                 case "b": return (bool)v;
                 case "s": return (string)v;
-                case "y": return (byte)v;
                 case "v3": return new Vector3((float)v[0], (float)v[1], (float)v[2]);
                 case "q": return new Quaternion((float)v[0], (float)v[1], (float)v[2], (float)v[3]);
                 case "p": return PhotonNetwork.FindPlayer((int)v);

@@ -36,7 +36,7 @@ namespace Example
     {
         public const float FrameSeconds = 0.02f;
 
-        /// <summary>Registers the scene builders, builds the prefabs, gives PUN its prefabs by name, sets the screen.</summary>
+        /// <summary>Registers the scene builders, builds the prefabs, gives PUN its prefabs by name.</summary>
         public static void Setup()
         {
             if (!Scenes.PlayerPrefab)
@@ -49,7 +49,6 @@ namespace Example
             var pool = (DefaultPool)PhotonNetwork.PrefabPool;
             pool.ResourceCache[Scenes.PlayerPrefab.name] = Scenes.PlayerPrefab;
             pool.ResourceCache[Scenes.WinnerPrefab.name] = Scenes.WinnerPrefab;
-            Input.ClearAxes();
         }
 
         /// <summary>Loads LobbyScene and runs its first frames (built at the end of the first, started in the second).</summary>

@@ -47,13 +47,12 @@ namespace UnityEngine
             if (!down) held.Remove(key);
         }
 
-        /// <summary>The host sets an axis; it overrides the keys until set to 0 or ClearAxes.</summary>
+        /// <summary>The host sets an axis; it overrides the keys until set to 0.</summary>
         public static void SetAxis(string axisName, float value)
         {
             if (value == 0) axes.Remove(axisName);
             else axes[axisName] = value;
         }
-        public static void ClearAxes() => axes.Clear();
 
         internal static void EndFrame() => pressed.Clear();
 

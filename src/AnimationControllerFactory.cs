@@ -42,6 +42,7 @@ public class AnimationControllerFactory : MonoBehaviour
     public void SetJumpingAnimation(bool toSet)
     {
         SetIdleAnimation();
+        SetAnimation("IsJumping", toSet);
     }
 
     public bool isReloading()

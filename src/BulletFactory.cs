@@ -135,7 +135,7 @@ public class BulletFactory : MonoBehaviourPunCallbacks
 
                                 ShowDamageUI((int)(shieldDamage+healthDamage), isHeadShot, playerToBeDamaged);
                                 // show the damage that the user made
-                                playerToBeDamaged.GetComponent<PhotonView>().RPC("DealDamage",RpcTarget.AllBuffered,PhotonNetwork.LocalPlayer, shieldDamage, healthDamage);
+                                playerToBeDamaged.GetComponent<PhotonView>().RPC("DealDamage",RpcTarget.AllBuffered,PhotonNetwork.LocalPlayer, shieldDamage, healthDamage, isHeadShot);
                                 // do the damage
                             }
                         }
@@ -190,8 +190,8 @@ public class BulletFactory : MonoBehaviourPunCallbacks
 
     void CheckAimColor(float bulletStrength)
     {
-        StopAllCoroutines();
-        StartCoroutine(HitCursor(bulletStrength));
+        StopCoroutine("HitCursor");
+        StartCoroutine("HitCursor", bulletStrength);
         
     }
 

@@ -82,14 +82,14 @@ public class MouseLookScriptFactory : MonoBehaviourPunCallbacks
 
     void RotateCamVertical(float amount, float timeToSmooth)
     {
-        currentXCamRotation = Mathf.SmoothDamp(currentXCamRotation, amount, ref rotationXVelocity, Time.deltaTime);
+        currentXCamRotation = Mathf.SmoothDamp(currentXCamRotation, amount, ref rotationXVelocity, timeToSmooth);
         currentXCamRotation = Mathf.Clamp(currentXCamRotation, minXRorationValue, maxXRotationValue);
         mainCamera.transform.localRotation = Quaternion.Euler(currentXCamRotation, 0, 0);
     }
 
     void RotatePlayerHorizonatl(float amount,float timeToSmooth)
     {
-        currentYRotation = Mathf.SmoothDamp(currentYRotation, amount, ref rotationYVelocity, Time.deltaTime);
+        currentYRotation = Mathf.SmoothDamp(currentYRotation, amount, ref rotationYVelocity, timeToSmooth);
         transform.rotation = Quaternion.Euler(0, currentYRotation, 0);
     }
 

@@ -233,6 +233,7 @@ public class MovementControllerFpsFactory : MonoBehaviourPunCallbacks
         {
             capCollider.height = Mathf.SmoothDamp(capCollider.height, capColliderHeight, ref crouchVelocity, crouchSmoothTime);
             isCrouching = false;
+            isSliding = false;
         }
 
     }

@@ -46,6 +46,7 @@ public class Node : MonoBehaviour
     {
         if (connections.ContainsKey(connectedNode))
         {
+            Destroy(connections[connectedNode].gameObject);
             connections.Remove(connectedNode);
             return true;
         }

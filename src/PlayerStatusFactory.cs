@@ -85,7 +85,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
     #region controlMythods
 
     [PunRPC]
-    public void DealDamage(Player hitter, float shieldDamage, float healthDamage)
+    public void DealDamage(Player hitter, float shieldDamage, float healthDamage, bool isHeadShot)
     {
         if (this.gameObject.GetComponent<PhotonView>().IsMine && !isDead )
         {
@@ -122,7 +122,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
                       
             if (GetHealth() <= 0) //trigger death
             {
-                this.gameObject.GetComponent<PhotonView>().RPC("Die2", RpcTarget.AllBuffered, true, hitter, this.gameObject.GetComponent<PhotonView>().Owner);
+                this.gameObject.GetComponent<PhotonView>().RPC("Die2", RpcTarget.AllBuffered, isHeadShot, hitter, this.gameObject.GetComponent<PhotonView>().Owner);
             }
 
         }
@@ -484,8 +484,8 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
     {
         yield return new WaitForSeconds(0.05f);
         muzzleLight.enabled = true;
-        StopCoroutine("StopMuzzleLight"); // not needed but still using.
-        StartCoroutine(StopMuzzleLight());
+        StopCoroutine("StopMuzzleLight"); // an earlier shot's timer would put this light out too soon.
+        StartCoroutine("StopMuzzleLight");
     }
     #endregion
 }

@@ -59,7 +59,7 @@ public class Scores : MonoBehaviourPunCallbacks
     private void Start()
     {
         // maintaining singelton for only this script of current player
-        if (instance == null)
+        if (photonView.IsMine)
         {
             instance = this;
         }
@@ -123,7 +123,11 @@ public class Scores : MonoBehaviourPunCallbacks
             victim.CustomProperties.TryGetValue("Deaths", out deaths);
             Hashtable deathIncreased = new Hashtable { { "Deaths", (((int)deaths) + 1) } };
             victim.SetCustomProperties(deathIncreased);
+        }
 
+        // the killer's own client counts the kill, so kills in quick succession all add up
+        if (PhotonNetwork.LocalPlayer == killer)
+        {
             object kills;
             killer.CustomProperties.TryGetValue("Kills", out kills);
             Hashtable killIncreased = new Hashtable { { "Kills", (((int)kills) + 1) } };
@@ -311,7 +315,8 @@ public class Scores : MonoBehaviourPunCallbacks
             newMaster.CustomProperties.TryGetValue("Score", out leftMasterScore);
             foreach (GameObject targetPlayer in GameObject.FindGameObjectsWithTag(playerTag))
             {
-                targetPlayer.GetComponent<PhotonView>().RPC("UpdateMasterOnMasterLeaving", RpcTarget.AllBuffered, newMaster, (int)leftMasterScore);
+                if (targetPlayer.GetComponent<PhotonView>().IsMine)
+                    targetPlayer.GetComponent<PhotonView>().RPC("UpdateMasterOnMasterLeaving", RpcTarget.AllBuffered, newMaster, (int)leftMasterScore);
             }
         }
     }
@@ -359,6 +364,7 @@ public class Scores : MonoBehaviourPunCallbacks
         {
             object score;
             PhotonNetwork.LocalPlayer.CustomProperties.TryGetValue("Score", out score);
+            score = score == null ? 0 : score;
             myscore.GetComponent<Text>().text = "my score : " + (int)score;
         }
     }

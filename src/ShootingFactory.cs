@@ -35,7 +35,7 @@ public class ShootingFactory : MonoBehaviour
     private Vector2 wantedDownCrossPosition;
     private Vector2 wantedHorzontalCrossSize;
     private Vector2 wantedVerticalCrossSize;
-    private Vector2 velocity;
+    private Vector2 horizontalSizeVelocity, leftVelocity, rightVelocity, verticalSizeVelocity, upVelocity, downVelocity;
     [SerializeField] private float smoothTime=1f;
     private bool isEscapeMenuOpened;
     [Header("Recoil")]
@@ -295,9 +295,9 @@ public class ShootingFactory : MonoBehaviour
             wantedLeftCrossHairPosition.x = AddExtra(wantedLeftCrossHairPosition.x,leftCrossExtraMin);
             wantedRightCrossHairPosition.x = AddExtra(wantedRightCrossHairPosition.x,rightCrossExtraMin);
         }
-        wantedHorzontalCrossSize = Vector2.SmoothDamp(wantedHorzontalCrossSize,crossSize,ref velocity,sizeSmoothTime * Time.deltaTime);
-        wantedLeftCrossPosition = Vector2.SmoothDamp(wantedLeftCrossPosition,wantedLeftCrossHairPosition,ref velocity, smoothTime * Time.deltaTime);
-        wantedRightCrossPosition = Vector2.SmoothDamp(wantedRightCrossPosition,wantedRightCrossHairPosition,ref velocity, smoothTime * Time.deltaTime);
+        wantedHorzontalCrossSize = Vector2.SmoothDamp(wantedHorzontalCrossSize,crossSize,ref horizontalSizeVelocity,sizeSmoothTime * Time.deltaTime);
+        wantedLeftCrossPosition = Vector2.SmoothDamp(wantedLeftCrossPosition,wantedLeftCrossHairPosition,ref leftVelocity, smoothTime * Time.deltaTime);
+        wantedRightCrossPosition = Vector2.SmoothDamp(wantedRightCrossPosition,wantedRightCrossHairPosition,ref rightVelocity, smoothTime * Time.deltaTime);
     }
     
     private void CheckVerticalCrossHair()
@@ -315,9 +315,9 @@ public class ShootingFactory : MonoBehaviour
             wantedUpCrossHairPosition.y = AddExtra(wantedUpCrossHairPosition.y,upCrossExtraMin);
             wantedDownCrossHairPosition.y = AddExtra(wantedDownCrossHairPosition.y,downCrossExtraMin);
         }
-        wantedVerticalCrossSize = Vector2.SmoothDamp(wantedVerticalCrossSize,crossSize,ref velocity,sizeSmoothTime* Time.deltaTime);
-        wantedUpCrossPosition = Vector2.SmoothDamp(wantedUpCrossPosition,wantedUpCrossHairPosition,ref velocity, smoothTime * Time.deltaTime);
-        wantedDownCrossPosition = Vector2.SmoothDamp(wantedDownCrossPosition,wantedDownCrossHairPosition,ref velocity, smoothTime * Time.deltaTime);
+        wantedVerticalCrossSize = Vector2.SmoothDamp(wantedVerticalCrossSize,crossSize,ref verticalSizeVelocity,sizeSmoothTime* Time.deltaTime);
+        wantedUpCrossPosition = Vector2.SmoothDamp(wantedUpCrossPosition,wantedUpCrossHairPosition,ref upVelocity, smoothTime * Time.deltaTime);
+        wantedDownCrossPosition = Vector2.SmoothDamp(wantedDownCrossPosition,wantedDownCrossHairPosition,ref downVelocity, smoothTime * Time.deltaTime);
 
     }
     

@@ -51,7 +51,7 @@ public class WinningStatus : MonoBehaviour
     
     public static List<Player> getResualts()
     {
-        if (playersSorted.Count <= 0)
+        if (playersSorted == null || playersSorted.Count <= 0)
         {
             print("No playerlist there ");
             FillResults();

@@ -36,7 +36,7 @@ public class WeaponChanger : MonoBehaviour
 
     public void CheckGunPick()
     {
-        if (Input.GetKeyDown(KeyCode.Alpha1))
+        if (Input.GetKeyDown(chooseWeapon1))
         {
             print("weapon1");
             if (weapon1 != currentWeapon)
@@ -44,7 +44,7 @@ public class WeaponChanger : MonoBehaviour
                 PrepareNewWeapon(weapon1);
                 currentWeapon.GetComponent<AnimationControllerFactory>().SetWeaponTakeOut(true);
             }
-        }else if (Input.GetKeyDown(KeyCode.Alpha2))
+        }else if (Input.GetKeyDown(chooseWeapon2))
         {
             print("weapon2");
             if (weapon2 != currentWeapon)

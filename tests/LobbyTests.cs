@@ -153,6 +153,13 @@ namespace Tests
             Do("click ShowRoomListButton");
             UntilShown("RoomRow(Clone)/RoomPlayersText \"1/2\"");
             Assert.Equal(1, Rows("RoomRow(Clone)"));
+
+            // a room that went while alice was out of the lobby is not listed when she comes back
+            Do("click BackButton", "wait 0.2");
+            Leave(bob);
+            Do("click ShowRoomListButton");
+            UntilShown("panel Canvas/RoomListPanel on");
+            Assert.DoesNotContain("RoomRow(Clone)", Look());
         }
 
         [Fact]

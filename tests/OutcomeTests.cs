@@ -146,6 +146,32 @@ namespace Tests
             screen = bob.Run("hold Tab 0.1", "look");
             Assert.Contains("ScoreRow(Clone)/PlayerNameText \"alice\"", screen);
             Assert.Contains("ScoreRow(Clone)/KD \"0/0\"", screen);
+
+            // on bob's client alice's player started first; after she, the master, leaves, his announcements still run
+            PhotonNetwork.LocalPlayer.SetCustomProperties(new Hashtable { { "Score", 3 } });
+            Assert.Contains(Hud + "MasterScore \"alice : 3\"", bob.Run("wait 4.5", "look"));
+            Do("key Escape", "click LeaveGameButton");
+            Assert.Contains(Hud + "AnnounceMent \"YOU is the new MASTER ~!\"", bob.Run("wait 0.5", "look"));
+            Assert.Contains("panel Player(Clone)/FpsPlayer/Canvas/AnnounceMent off", bob.Run("wait 4.5", "look"));
+        }
+
+        [Fact]
+        public void TwoKillsInQuickSuccessionBothCountForTheKiller()
+        {
+            Do("type PlayerNameInput alice", "click LoginButton", "wait 1", "click CreateRoomPanelButton",
+                "type RoomNameInput trio", "click CreateRoomButton", "wait 0.5");
+            Peer[] victims = { SecondPlayer("bob"), SecondPlayer("carol") };
+            foreach (Peer p in victims) p.Run("click ShowRoomListButton", "wait 0.5", "click JoinRoomButton", "wait 0.5");
+            Until(() => PhotonNetwork.PlayerList.Length == 3, what: "bob and carol join");
+            Do("click StartButton");
+            foreach (Peer p in victims) p.Run("wait 2.5");
+            Until(() => GameObject.FindGameObjectsWithTag("Player").Length == 3, what: "three players");
+            // both are dealt a deadly hit at once, each client learning of its own death before the other's
+            foreach (GameObject victim in GameObject.FindGameObjectsWithTag("Player").Where(g => !g.GetComponent<PhotonView>().IsMine))
+                victim.GetComponent<PhotonView>().RPC("DealDamage", RpcTarget.AllBuffered, PhotonNetwork.LocalPlayer, 100f, 100f, false);
+            foreach (Peer p in victims) p.Run("wait 0.3");
+            Until(() => Look().Contains(Hud + "MyScore \"my score : 2\""), what: "both kills scored");
+            Assert.Equal(2, PhotonNetwork.LocalPlayer.CustomProperties["Kills"]);
         }
 
         [Fact]

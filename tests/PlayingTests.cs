@@ -90,6 +90,12 @@ namespace Tests
             Assert.Contains("IsWalking=False IsRunning=True", running);
             Assert.Contains("Vertical=1 IsRunning=True", running);
 
+            // a crouch while running slides, and standing up ends the slide though the run goes on
+            Input.SetKey(KeyCode.LeftShift, true);
+            Assert.Contains("IsSliding=True", Do("wait 0.2", "hold LeftControl 0.06", "look Player(Clone)"));
+            Assert.Contains("IsCrouching=False IsSliding=False", Do("wait 0.1", "look Player(Clone)"));
+            Input.SetKey(KeyCode.LeftShift, false);
+
             string crouching = Do("axis Vertical 0", "hold LeftControl 0.5", "look Player(Clone)");
             Assert.Contains("CapsuleCollider height=1 ", crouching);
             Assert.Contains("IsCrouching=True IsJumping", crouching);
@@ -142,9 +148,15 @@ namespace Tests
             Assert.True(Pitch() < -1, "recoil lifts the view");
             Assert.Contains("playing=True clip=shoot", bob.Run("wait 0.02", "look Player(Clone)"));
 
-            string idle = Look(), walking = Do("axis Vertical 1", "wait 1", "look");
+            string idle = Look(), starting = Do("axis Vertical 1", "wait 0.04", "look"), walking = Do("wait 1", "look");
             Assert.Contains("gui 4 drawn\n  draw (610, 359, 10, 2)", idle.Replace("\r", ""));
             Assert.Contains("gui 4 drawn\n  draw (600, 359, 14, 2)", walking.Replace("\r", ""));
+            // on the way the four bars and their lengths have each come the same part of the way
+            float[][] bars = Regex.Matches(starting, @"draw \(([-\d.]+), ([-\d.]+), ([-\d.]+), ([-\d.]+)\)")
+                .Select(m => Enumerable.Range(1, 4).Select(i => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            float[] parts = { (610 - bars[0][0]) / 10, (bars[1][0] - 660) / 10, (330 - bars[2][1]) / 10, (bars[3][1] - 380) / 10, (bars[0][2] - 10) / 4, (bars[2][3] - 10) / 4 };
+            Assert.InRange(parts[0], 0.1f, 0.9f);
+            Assert.All(parts, part => Assert.Equal(parts[0], part, 2));
             Assert.Contains("gui 0 drawn", Do("hold LeftShift 0.5", "look"));
             Assert.Contains("gui 0 drawn", Do("axis Vertical 0", "axis Fire2 1", "wait 0.2", "look"));
             Assert.Contains("gui 0 drawn", Do("axis Fire2 0", "key Escape", "wait 0.1", "look"));
@@ -175,6 +187,8 @@ namespace Tests
         public void HittingTheOtherPlayerShowsTheDamageByDistanceAndPartAndDealsItOnTheirClient()
         {
             Peer bob = Play(true);
+            Me().transform.position = new Vector3(-20, 1, 30); // before the explosable, whose boom lasts a second
+            Do("wait 0.3", "hold Mouse0 0.02");
             Me().transform.position = Me(false).transform.position - new Vector3(0, 0, 4);
             Tilt(8);
             string hit = Do("hold Mouse0 0.02", "look", "look Aim");
@@ -188,6 +202,7 @@ namespace Tests
             Assert.True(Find("ShieldDamage(Clone)").transform.position.y > y + 5, "the number rises");
             Do("wait 1");
             Assert.Null(Find("ShieldDamage(Clone)"));
+            Assert.Null(Find("BoomSound(Clone)")); // the hit during the boom left its clean-up running
 
             Tilt(-2.3f);
             Assert.InRange(Number(Do("hold Mouse0 0.02", "look"), "HeadShotDamage\\(Clone\\) \"(\\d+)\""), 63, 68);

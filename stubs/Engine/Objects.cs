@@ -223,9 +223,18 @@ namespace UnityEngine
         internal override void OnEnabled() => Messages.Send(this, "OnEnable");
         internal override void OnDisabled() => Messages.Send(this, "OnDisable");
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
+
+        /// <summary>Starts this script's coroutine method of that name, with its one argument if given.</summary>
+        public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            var co = new Coroutine(this, routine);
+            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return StartCoroutine((IEnumerator)method.Invoke(this, value == null ? null : new[] { value }), methodName);
+        }
+
+        Coroutine StartCoroutine(IEnumerator routine, string startedByName)
+        {
+            var co = new Coroutine(this, routine) { StartedByName = startedByName };
             coroutines.Add(co);
             co.Step();
             return co;
@@ -233,8 +242,8 @@ namespace UnityEngine
 
         public void StopAllCoroutines() => coroutines.Clear();
 
-        /// <summary>Stops the running coroutines made by the method of that name.</summary>
-        public void StopCoroutine(string methodName) => coroutines.RemoveAll(c => c.MethodName == methodName);
+        /// <summary>Stops the running coroutines that StartCoroutine(methodName) started; those started from an enumerator go on, as in Unity.</summary>
+        public void StopCoroutine(string methodName) => coroutines.RemoveAll(c => c.StartedByName == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -249,14 +258,7 @@ namespace UnityEngine
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
-        internal string MethodName
-        {
-            get
-            {
-                string n = routine.GetType().Name;
-                return n.StartsWith("<") && n.Contains('>') ? n.Substring(1, n.IndexOf('>') - 1) : n;
-            }
-        }
+        internal string StartedByName;
 
         internal bool Ready => waitingFor switch
         {

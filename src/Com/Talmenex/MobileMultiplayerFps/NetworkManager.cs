@@ -257,7 +257,7 @@ namespace Com.Talmenex.MobileMultiplayerFps
         }
         /// <summary>
         /// Sorts one room-list change into three cases: a known room that is closed, hidden or
-        /// removed has its row pooled; a known open room has its row refreshed; an unknown room
+        /// removed has its row pooled; a known open room has its row refreshed; an unknown open room
         /// gets a recycled or new row. For example, when room A closes, its row is hidden and
         /// queued, and when room B appears next, that same row is dequeued and filled with B's
         /// data.
@@ -282,7 +282,7 @@ namespace Com.Talmenex.MobileMultiplayerFps
                         UpdateRoomInfo(room);
                     }
                 }
-                else
+                else if (room.IsOpen && room.IsVisible && !room.RemovedFromList)
                 {
                     print("not there before");
                     if (pooledObjects.Count > 0)
@@ -600,11 +600,13 @@ namespace Com.Talmenex.MobileMultiplayerFps
 
 
         /// <summary>
-        /// Reached after JoinLobby from CheckState or from the room-list button; switches to the
-        /// room list, which OnRoomListUpdate then fills.
+        /// Reached after JoinLobby from CheckState or from the room-list button; pools the rows of the
+        /// last visit, whose rooms may be gone, and switches to the room list, which OnRoomListUpdate
+        /// then fills.
         /// </summary>
         public override void OnJoinedLobby()
         {
+            MoveAllToPool();
 
             SetConnectionStatus("Connected", connectedColor);
             ActivatePanel(roomListPanel);

@@ -125,7 +125,7 @@ public class Scores : MonoBehaviourPunCallbacks
             victim.SetCustomProperties(deathIncreased);
         }
 
-        // the killer's own client counts the kill, so kills in quick succession all add up
+        // the killer's own client counts the kill, so kills in quick succession all add up, then tells the killer
         if (PhotonNetwork.LocalPlayer == killer)
         {
             object kills;
@@ -142,11 +142,7 @@ public class Scores : MonoBehaviourPunCallbacks
             killer.CustomProperties.TryGetValue("Score", out score);
             Hashtable scoreIncreased = new Hashtable { { "Score", (((int)score) + killingBounce) } };
             killer.SetCustomProperties(scoreIncreased);
-        }
 
-
-        if (PhotonNetwork.LocalPlayer == killer)
-        {
             SetTextUp("YOU killed " + victim.NickName, "playerActivity");
             refillShield(killer);
         }

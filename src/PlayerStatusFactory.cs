@@ -117,12 +117,12 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
                 SetShield(0f);
             }
 
-            UpdateSliders2();
+            UpdateSliders();
             
                       
             if (GetHealth() <= 0) //trigger death
             {
-                this.gameObject.GetComponent<PhotonView>().RPC("Die2", RpcTarget.AllBuffered, isHeadShot, hitter, this.gameObject.GetComponent<PhotonView>().Owner);
+                this.gameObject.GetComponent<PhotonView>().RPC("Die", RpcTarget.AllBuffered, isHeadShot, hitter, this.gameObject.GetComponent<PhotonView>().Owner);
             }
 
         }
@@ -140,7 +140,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
             print("amma master shield ");
             SetFilledShield(100f);
             SetShield(GetFilledShield());    //update some values to them for not to under deal them self.
-            UpdateSliders2();
+            UpdateSliders();
         }
     }
 
@@ -158,7 +158,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
             {
                 SetShield(GetFilledShield());
             }
-            UpdateSliders2();
+            UpdateSliders();
         }
     }
 
@@ -168,7 +168,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
         if (this.gameObject.GetComponent<PhotonView>().IsMine)
         {
             SetShield(GetFilledShield());
-            UpdateSliders2();
+            UpdateSliders();
         }
 
     }
@@ -176,7 +176,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
     public void FillHealth()
     {
         SetHealth(GetFilledHealth());
-        UpdateSliders2();
+        UpdateSliders();
     }
 
 
@@ -212,7 +212,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
 
 
     [PunRPC]
-    public void Die2(bool isHeadShot, Player killer, Player victim)
+    public void Die(bool isHeadShot, Player killer, Player victim)
     {
         if (victim == PhotonNetwork.LocalPlayer)
         {
@@ -237,7 +237,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
     #endregion
 
     #region Private Mythods
-    private void UpdateSliders2()
+    private void UpdateSliders()
     {
         healthSlider.value = GetHealth() / GetFilledHealth();
         shieldSlider.value = GetShield() / GetFilledShield();
@@ -257,7 +257,7 @@ public class PlayerStatusFactory : MonoBehaviourPunCallbacks
             SetHealth(GetFilledHealth());
             SetFilledShield(50f);
             SetShield(GetFilledShield());
-            UpdateSliders2();
+            UpdateSliders();
         }
         
     }

@@ -179,8 +179,7 @@ public class BulletFactory : MonoBehaviourPunCallbacks
 
     float HorizontalCrossHairAccuracy()
     {
-        float x = Random.Range(shootingFactoryScript.GetMinHorizontalRange(), shootingFactoryScript.GetMaxHorizontalRange()) * 0.5f / fpsCam.pixelRect.width;
-        return x;
+        return Random.Range(shootingFactoryScript.GetMinHorizontalRange(), shootingFactoryScript.GetMaxHorizontalRange()) * 0.5f / fpsCam.pixelRect.width;
     }
 
     float VerticalCrossHairAccuracy()

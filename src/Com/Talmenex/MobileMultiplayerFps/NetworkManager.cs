@@ -779,7 +779,7 @@ namespace Com.Talmenex.MobileMultiplayerFps
         {
 
             if (value > 0 && value
-                <= 10)
+                <= maxPlayersNumber)
             {
                 maxPlayersInput = value;
             }

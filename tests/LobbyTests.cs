@@ -1,4 +1,4 @@
-// The lobby (issue 4): login, saved nickname, rooms, room list, join, leave, start, disconnect, regions.
+// The lobby: login, saved nickname, rooms, room list, join, leave, start, disconnect, regions.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -1,4 +1,4 @@
-// The match's outcome (issue 6): damage, death and respawn, scores, the master, winning, the results.
+// The match's outcome: damage, death and respawn, scores, the master, winning, the results.
 using System.Linq;
 using System.Text.RegularExpressions;
 using ExitGames.Client.Photon;

@@ -1,4 +1,4 @@
-// Playing (issue 5): GameScene's per-player jobs, driven by typed input, read from the screen and the objects.
+// Playing: GameScene's per-player jobs, driven by typed input, read from the screen and the objects.
 using System;
 using System.Globalization;
 using System.Linq;

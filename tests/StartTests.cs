@@ -1,4 +1,4 @@
-// The start (issue 3): the host builds LobbyScene and a typed login connects.
+// The start: the host builds LobbyScene and a typed login connects.
 using Xunit;
 
 namespace Tests

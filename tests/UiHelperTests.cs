@@ -1,4 +1,4 @@
-// The lobby's background and the small UI helpers (issue 7).
+// The lobby's background and the small UI helpers.
 using System;
 using System.Linq;
 using Com.Talmenex.MobileMultiplayerFps;

@@ -69,6 +69,10 @@ namespace Tests
         protected static GameObject Find(string name) =>
             EngineHost.SceneObjects.Where(g => g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
 
+        /// <summary>This client's copy of its own player, or (mine false) of another player.</summary>
+        protected static GameObject Player(bool mine = true) =>
+            GameObject.FindGameObjectsWithTag("Player").FirstOrDefault(g => g.GetComponent<PhotonView>().IsMine == mine);
+
         protected Peer SecondPlayer(string nick = null)
         {
             var peer = new Peer(this);

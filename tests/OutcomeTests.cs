@@ -12,9 +12,6 @@ namespace Tests
     {
         const string Hud = "text Player(Clone)/FpsPlayer/Canvas/";
 
-        static GameObject Player(bool mine) =>
-            GameObject.FindGameObjectsWithTag("Player").FirstOrDefault(g => g.GetComponent<PhotonView>().IsMine == mine);
-
         /// <summary>alice makes a room that bob joins and starts the match; with lateJoin she starts it before bob joins (he enters mid-match).</summary>
         Peer Match(bool lateJoin = false)
         {

@@ -25,13 +25,10 @@ namespace Tests
                 UntilShown("PlayerNameText \"bob\"");
             }
             Do("click StartButton");
-            Until(() => Me() != null && Me().transform.position.y < 1.01f && Look("RifleModel").Contains("state=Idle"), 20, "alice ready");
+            Until(() => Player() != null && Player().transform.position.y < 1.01f && Look("RifleModel").Contains("state=Idle"), 20, "alice ready");
             bob?.Run("wait 2");
             return bob;
         }
-
-        static GameObject Me(bool mine = true) =>
-            EngineHost.SceneObjects.FirstOrDefault(g => g.name == "Player(Clone)" && g.GetComponent<PhotonView>().IsMine == mine);
 
         static float Pitch()
         {
@@ -50,12 +47,12 @@ namespace Tests
         public void PlayersSpawnInsideTheBoundsAndEachSeesTheOtherWhereItStandsAndMoves()
         {
             Peer bob = Play(true);
-            Vector3 p = Me().transform.position;
+            Vector3 p = Player().transform.position;
             Assert.InRange(p.x, -30f, 30f);
             Assert.InRange(p.z, -30f, 30f);
             foreach (bool mine in new[] { true, false })
             {
-                Transform t = Me(mine).transform;
+                Transform t = Player(mine).transform;
                 Assert.Equal(mine, t.Find("FpsPlayer").gameObject.activeSelf);
                 Assert.Equal(!mine, t.Find("ThirdPersonPartOne").gameObject.activeSelf);
                 Assert.Equal(!mine, t.Find("ThirdPersonPartTwo").gameObject.activeSelf);
@@ -72,9 +69,9 @@ namespace Tests
         public void AxesMoveShiftRunsControlCrouchesSpaceJumpsAndTheOtherClientFollows()
         {
             Peer bob = Play(true);
-            float z = Me().transform.position.z;
+            float z = Player().transform.position.z;
             string walking = Do("axis Vertical 1", "wait 1", "look Player(Clone)");
-            Assert.InRange(Me().transform.position.z - z, 4.5f, 5.5f);
+            Assert.InRange(Player().transform.position.z - z, 4.5f, 5.5f);
             Assert.Contains("playing=True clip=walk", walking);
             Assert.Contains("IsWalking=True IsRunning=False", walking);
             Assert.Contains("Vertical=1 IsRunning=False", walking);
@@ -83,9 +80,9 @@ namespace Tests
             Assert.Contains("playing=True clip=walk", seen);
             Assert.Contains("Vertical=1 IsRunning=False", seen);
 
-            z = Me().transform.position.z;
+            z = Player().transform.position.z;
             string running = Do("hold LeftShift 1", "look Player(Clone)");
-            Assert.InRange(Me().transform.position.z - z, 9f, 11f);
+            Assert.InRange(Player().transform.position.z - z, 9f, 11f);
             Assert.Contains("playing=True clip=run", running);
             Assert.Contains("IsWalking=False IsRunning=True", running);
             Assert.Contains("Vertical=1 IsRunning=True", running);
@@ -101,13 +98,13 @@ namespace Tests
             Assert.Contains("IsCrouching=True IsJumping", crouching);
             Assert.Contains("IsCrouching=True IsSliding", crouching);
             Do("wait 1");
-            Assert.True(Me().GetComponent<CapsuleCollider>().height > 1.9f);
+            Assert.True(Player().GetComponent<CapsuleCollider>().height > 1.9f);
 
             string jumped = Do("key Space", "wait 0.2", "look Player(Clone)");
-            Assert.True(Me().transform.position.y > 1.5f);
+            Assert.True(Player().transform.position.y > 1.5f);
             Assert.Contains("playing=True clip=jump", jumped);
             Assert.Contains("playing=True clip=jump", bob.Run("wait 0.02", "look Player(Clone)"));
-            Until(() => Me().transform.position.y < 1.01f, 5, "landing");
+            Until(() => Player().transform.position.y < 1.01f, 5, "landing");
         }
 
         [Fact]
@@ -128,9 +125,9 @@ namespace Tests
             Assert.Equal(22, Find("SecondCamera").GetComponent<Camera>().fieldOfView, 0);
             Assert.True(Vector3.Distance(new Vector3(0, -0.2f, 0.5f), Find("FpsCharacter").transform.localPosition) < 0.01f);
             Assert.Equal(Quaternion.identity, Find("GunHolder").transform.localRotation);
-            float yaw = Me().transform.eulerAngles.y;
+            float yaw = Player().transform.eulerAngles.y;
             Do("mouse 10 0", "wait 0.3");
-            Assert.Equal(yaw + 10, Me().transform.eulerAngles.y, 1);
+            Assert.Equal(yaw + 10, Player().transform.eulerAngles.y, 1);
             Do("axis Fire2 0", "wait 0.5");
             Assert.Equal(60, Find("MainCamera").GetComponent<Camera>().fieldOfView, 0);
             Assert.True(Vector3.Distance(new Vector3(0.25f, -0.25f, 0.5f), Find("FpsCharacter").transform.localPosition) < 0.01f);
@@ -170,7 +167,7 @@ namespace Tests
             string[] effects = { "MetalHitEffect", "BigExplosion", "GroundFire", "ConcreteHoleEffect", "WoodHoleEffect", "SandEffect", "WoodNoHoleEffect" };
             for (int i = 0; i < effects.Length; i++)
             {
-                Me().transform.position = new Vector3(-30 + i * 10, 1, 30);
+                Player().transform.position = new Vector3(-30 + i * 10, 1, 30);
                 Do("wait 0.3", "hold Mouse0 0.02");
                 GameObject effect = Find(effects[i] + "(Clone)");
                 Assert.True(effect != null, effects[i]);
@@ -187,9 +184,9 @@ namespace Tests
         public void HittingTheOtherPlayerShowsTheDamageByDistanceAndPartAndDealsItOnTheirClient()
         {
             Peer bob = Play(true);
-            Me().transform.position = new Vector3(-20, 1, 30); // before the explosable, whose boom lasts a second
+            Player().transform.position = new Vector3(-20, 1, 30); // before the explosable, whose boom lasts a second
             Do("wait 0.3", "hold Mouse0 0.02");
-            Me().transform.position = Me(false).transform.position - new Vector3(0, 0, 4);
+            Player().transform.position = Player(false).transform.position - new Vector3(0, 0, 4);
             Tilt(8);
             string hit = Do("hold Mouse0 0.02", "look", "look Aim");
             int damage = Number(hit, "ShieldDamage\\(Clone\\) \"(\\d+)\"");
@@ -207,7 +204,7 @@ namespace Tests
             Tilt(-2.3f);
             Assert.InRange(Number(Do("hold Mouse0 0.02", "look"), "HeadShotDamage\\(Clone\\) \"(\\d+)\""), 63, 68);
             bob.Run("wait 0.1");
-            Until(() => Equals(Me(false).GetComponent<PhotonView>().Owner.CustomProperties["Sheild"], 0f), 5, "bob's shield gone");
+            Until(() => Equals(Player(false).GetComponent<PhotonView>().Owner.CustomProperties["Sheild"], 0f), 5, "bob's shield gone");
             Tilt(8);
             Assert.Matches("DirectDamage\\(Clone\\) \"3[1-4]\"", Do("hold Mouse0 0.02", "look"));
             Assert.Contains("Sheild : 0/50", bob.Run("wait 0.1", "look"));

@@ -26,7 +26,7 @@ namespace Tests
             var go = new GameObject(name);
             go.SetActive(false);
             T c = go.AddComponent<T>();
-            for (int i = 0; i < fields.Length; i += 2) Scenes.Set(c, (string)fields[i], fields[i + 1]);
+            Scenes.Fill(c, fields);
             go.SetActive(true);
             return go;
         }
